@@ -1,0 +1,9 @@
+namespace Component
+{
+   internal interface IServerNameProp
+   {
+      string ServerName { get; }
+ 
+      int IdServerName { get; }
+   }
+}
