@@ -127,7 +127,7 @@ namespace Component
       cs.Close();
  
       outStream.Close();
-      return (new UTF8Encoding()).GetString(outStream.ToArray());
+      return Convert.ToBase64String(outStream.ToArray());
     }
  
  
@@ -143,7 +143,7 @@ namespace Component
       cs.Close();
  
       outStream.Close();
-      return (new UTF8Encoding()).GetString(outStream.ToArray());
+      return Convert.ToBase64String(outStream.ToArray());
     }
  
  
@@ -154,7 +154,7 @@ namespace Component
     public static string DecryptData(String data, byte[] desKey, byte[] desIV)
     {
       MemoryStream outStream = new MemoryStream();
-      byte[] plainTextBytes = (new UTF8Encoding()).GetBytes(data);
+      byte[] plainTextBytes = Convert.FromBase64String(data);
  
       TripleDESCryptoServiceProvider dsp = new TripleDESCryptoServiceProvider();
  

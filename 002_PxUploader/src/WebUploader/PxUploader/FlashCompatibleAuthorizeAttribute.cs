@@ -20,7 +20,7 @@ namespace PxUploader
                 if (ticket != null)
                 {
                     FormsIdentity identity = new FormsIdentity(ticket);
-                    string[] roles = Roles.GetRolesForUser(identity.Name);
+                    string[] roles = System.Web.Security.Roles.GetRolesForUser(identity.Name);
                     GenericPrincipal gp = new GenericPrincipal(identity, roles);
                     httpContext.User = gp;
                 }

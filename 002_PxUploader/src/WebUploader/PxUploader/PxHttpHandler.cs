@@ -21,7 +21,7 @@ namespace PxUploader
                     string regFileName = Convert.ToString(id) + Path.GetFileName(postedFile.FileName);
                     // Build the path to save the file in   
                     string saveFilePath = HttpContext.Current.Server.MapPath("~")
-                                           + "\\" + UploadDir + "\\" + regFileName;
+                                           + Path.DirectorySeparatorChar + UploadDir + Path.DirectorySeparatorChar + regFileName;
 
                     // Save the file   
                     postedFile.SaveAs(saveFilePath);
@@ -38,7 +38,7 @@ namespace PxUploader
                     string FileSize = context.Request.QueryString["FileSize"];
                     // Build the path to save the file in   
                     string saveFilePath = HttpContext.Current.Server.MapPath("~")
-                                           + "\\" + UploadDir + "\\" + FileName;
+                                           + Path.DirectorySeparatorChar + UploadDir + Path.DirectorySeparatorChar + FileName;
 
                     if (ExistFileName(saveFilePath, FileSize))
                     {
@@ -106,7 +106,7 @@ namespace PxUploader
         {
             // Build the path
             string saveFilePath = HttpContext.Current.Server.MapPath("~")
-                                   + "\\" + UploadDir + "\\" + FileName;
+                                   + System.IO.Path.DirectorySeparatorChar + UploadDir + System.IO.Path.DirectorySeparatorChar + FileName;
             bool exist = File.Exists(saveFilePath);
             if (!exist)
                 return false;

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.IO;
 using System.Security.Permissions;
@@ -8,11 +9,19 @@ using System.Web.Configuration;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
+[assembly: WebResource("PxUploader.uploadobj.jquery-1.4.2.min.js", "text/javascript")]
+[assembly: WebResource("PxUploader.uploadobj.jquery.pxuploadify.v2.1.4.js", "text/javascript")]
+[assembly: WebResource("PxUploader.uploadobj.swfobject.js", "text/javascript")]
+[assembly: WebResource("PxUploader.uploadobj.uploadify.css", "text/css")]
+[assembly: WebResource("PxUploader.uploadobj.uploadify.swf", "application/x-shockwave-flash")]
+[assembly: WebResource("PxUploader.uploadobj.cancel.png", "image/png")]
+
 namespace PxUploader
 {
     /// <summary>
     /// Summary description for PxUploader.
     /// </summary>
+    [Designer(typeof(RegisterHttpHandler))]
     public class PxUploader : Literal
     {
         private const string constUploadScript = "Hook_To_PxUploader_HttpHandler";
@@ -127,8 +136,7 @@ namespace PxUploader
 
             // If is not refreshing all the Page
             var strRegisterJs2 =
-                new StringBuilder("           data: { CheckSaveFile: '1', EventType:'AllComplete' }," + "\r\n" +
-                                  // Check all files uploaded
+                new StringBuilder(// Check all files uploaded
                                   "\t       success: function(result) {" + "\r\n" +
                                   "             if (result == 'Ok.') {" +
                                   "\t         \r\n               //alert('AllUploadComplete');" + "\r\n" +
@@ -641,7 +649,7 @@ namespace PxUploader
                     string regFileName = Convert.ToString(id) + Path.GetFileName(postedFile.FileName);
                     // Build the path to save the file in   
                     string saveFilePath = HttpContext.Current.Server.MapPath("~")
-                                           + "\\" + UploadDir + "\\" + regFileName;
+                                           + Path.DirectorySeparatorChar + UploadDir + Path.DirectorySeparatorChar + regFileName;
 
                     // Save the file   
                     postedFile.SaveAs(saveFilePath);
@@ -659,7 +667,7 @@ namespace PxUploader
                     string FileSize = context.Request.QueryString["FileSize"];
                     // Build the path to save the file in   
                     string saveFilePath = HttpContext.Current.Server.MapPath("~")
-                                           + "\\" + UploadDir + "\\" + FileName;
+                                           + Path.DirectorySeparatorChar + UploadDir + Path.DirectorySeparatorChar + FileName;
 
                     if (ExistFileName(saveFilePath, FileSize))
                     {

@@ -66,9 +66,6 @@ namespace PxUploader
         /// <returns></returns>
         private bool IsHttpHandlerRegistered()
         {
-            HttpContext httpContext = HttpContext.Current;
-            IServiceProvider provider = (IServiceProvider) httpContext.ApplicationInstance.Site.GetService(typeof (IServiceProvider));
-
             IWebApplication host = (IWebApplication) GetService(typeof (IWebApplication));
 
             if (host != null)
