@@ -146,6 +146,8 @@ namespace Component {
             {
                 if (IdServerName == 0)
                 {
+                    if (myReader == null)
+                        return myConnection != null && (myConnection as OracleConnection).State == ConnectionState.Open;
                     return !(myReader as OracleDataReader).IsClosed;
                 }
                 else
@@ -1104,6 +1106,7 @@ catch (Exception ex)
             {
                 bStartTransaction = false;
                 myTrans = null;
+                throw;
             }
         }
 

@@ -1,8 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Security.Principal;
+using System.Web;
+using System.Web.Security;
+using PxUploader;
 using Xunit;
 
 namespace BackEnd.Tests
@@ -57,6 +62,39 @@ namespace BackEnd.Tests
         public void NoTokenIsRefused()
         {
             AssertRefused(site.Get("upload"));
+        }
+
+        private class Request : HttpRequestBase
+        {
+            private readonly NameValueCollection parameters = new NameValueCollection();
+            public Request(string token) { parameters["AuthenticationToken"] = token; }
+            public override NameValueCollection Params { get { return parameters; } }
+        }
+
+        private class Context : HttpContextBase
+        {
+            private readonly HttpRequestBase request;
+            public Context(string token) { request = new Request(token); User = new GenericPrincipal(new GenericIdentity(string.Empty), new string[0]); }
+            public override HttpRequestBase Request { get { return request; } }
+            public override IPrincipal User { get; set; }
+        }
+
+        private class Filter : FlashCompatibleAuthorizeAttribute
+        {
+            public bool Authorize(HttpContextBase context) { return AuthorizeCore(context); }
+        }
+
+        // in this process, with its own machine key: a ticket that expired an hour ago
+        [Fact]
+        public void ExpiredTokenIsRefused()
+        {
+            // Mono's FormsAuthentication reads the application's virtual path, which only a host sets
+            AppDomain.CurrentDomain.SetData(".appVPath", "/");
+            FormsAuthenticationTicket old = new FormsAuthenticationTicket(1, "sari", DateTime.Now.AddHours(-2), DateTime.Now.AddHours(-1), false, string.Empty);
+            Context context = new Context(FormsAuthentication.Encrypt(old));
+
+            Assert.False(new Filter().Authorize(context));
+            Assert.False(context.User.Identity.IsAuthenticated);
         }
     }
 }

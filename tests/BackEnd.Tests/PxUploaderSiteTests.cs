@@ -81,6 +81,9 @@ namespace BackEnd.Tests
                 Assert.Equal("1", Upload(Hook + "&CheckSaveFile=1", "foto.png", 41));
                 Assert.Equal(data, File.ReadAllBytes(saved));
                 Assert.Equal("0", Upload(Hook + "&CheckSaveFile=1", null, 41));
+                // only the types of FileExt
+                Assert.Equal("0", Upload(Hook + "&CheckSaveFile=1", "catatan.txt", 41));
+                Assert.False(File.Exists(Path.Combine(site.Root, "uploads", "41catatan.txt")));
             }
             finally
             {
@@ -110,6 +113,25 @@ namespace BackEnd.Tests
         }
 
         [Fact]
+        public void ControlOnAPageInASubfolderPointsAtItsOwnPage()
+        {
+            string folder = Path.Combine(site.Root, "bagian");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "Halaman.aspx"),
+                "<%@ Page Language=\"C#\" %>\n<%@ Register Assembly=\"PxUploader\" Namespace=\"PxUploader\" TagPrefix=\"px\" %>\n" +
+                "<html><body><form runat=\"server\"><px:PxUploader ID=\"Uploader2\" runat=\"server\" /></form></body></html>");
+            try
+            {
+                string script = Regex.Match(Get("bagian/Halaman.aspx"), "'script': '([^']*)'").Groups[1].Value;
+                Assert.Equal("Ok.", Get(new Uri(new Uri(site.Client.BaseAddress, "bagian/Halaman.aspx"), script).ToString()));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
         public void HookAloneAnswersOkAndFiresAllCompleteUpload()
         {
             Assert.Equal("AllCompleteUpload\n", EventsOf(() => Assert.Equal("Ok.", Get(Hook))));
@@ -118,16 +140,19 @@ namespace BackEnd.Tests
         [Fact]
         public void HandlerSavesAndChecksInTheSiteRootWithoutEvents()
         {
-            string saved = Path.Combine(site.Root, "63data.bin");
+            string saved = Path.Combine(site.Root, "63data.zip");
             try
             {
                 Assert.Equal(string.Empty, EventsOf(() =>
                 {
-                    Assert.Equal("1", Upload(Handler + "?CheckSaveFile=1", "data.bin", 63));
+                    Assert.Equal("1", Upload(Handler + "?CheckSaveFile=1", "data.zip", 63));
                     Assert.Equal(data, File.ReadAllBytes(saved));
-                    Assert.Equal("Y", Get(Handler + "?EventType=AllComplete&FileName=63data.bin&FileSize=7"));
-                    Assert.Equal("N", Get(Handler + "?EventType=AllComplete&FileName=63data.bin&FileSize=6"));
+                    Assert.Equal("Y", Get(Handler + "?EventType=AllComplete&FileName=63data.zip&FileSize=7"));
+                    Assert.Equal("N", Get(Handler + "?EventType=AllComplete&FileName=63data.zip&FileSize=6"));
                     Assert.Equal("0", Upload(Handler + "?CheckSaveFile=1", null, 63));
+                    // only the control's default types
+                    Assert.Equal("0", Upload(Handler + "?CheckSaveFile=1", "catatan.txt", 63));
+                    Assert.False(File.Exists(Path.Combine(site.Root, "63catatan.txt")));
                     Assert.Equal("Ok.", Get(Handler));
                 }));
             }

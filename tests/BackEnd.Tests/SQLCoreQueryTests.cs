@@ -46,6 +46,7 @@ namespace BackEnd.Tests
             SQLCoreQuery query = Query("select id, nama, harga, masuk from barang order by id");
             query.TimeOut = 30;
             query.Open();
+            Assert.True(query.Active);
             Assert.True(query.HasRows());
             Assert.Equal(4, query.FieldCount);
             Assert.Equal(1, query.IndexOf("nama"));
@@ -140,6 +141,15 @@ namespace BackEnd.Tests
             Assert.False(first.IsStartTransaction);
 
             Assert.Equal((long)rows, Query("select count(*) from catatan").ExecuteScalar());
+        }
+
+        [Fact]
+        public void StartTransactionThatCannotOpenTheDatabaseFails()
+        {
+            SQLCoreQuery query = Query("select 1 from sys.dual");
+            query.ConnectString = "Data Source=" + Path.Combine(database, "tidak-ada", "x.db");
+            Assert.ThrowsAny<Exception>(() => query.StartTransaction());
+            Assert.False(query.IsStartTransaction);
         }
 
         [Fact]

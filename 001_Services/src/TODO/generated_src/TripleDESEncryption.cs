@@ -20,7 +20,7 @@ namespace Component
  
         var settingsReader = new System.Configuration.AppSettingsReader();
  
-        string key = "REPLACE WITH SECRET KEY!";
+        string key = (string)settingsReader.GetValue("SecurityKey", typeof(String));
         // hack due replace of '+' inside sync js
         key = key.Replace(' ', '+');
  
@@ -68,7 +68,7 @@ namespace Component
         byte[] byteData = Convert.FromBase64String(cipherString);
  
         var settingsReader = new System.Configuration.AppSettingsReader();
-        string key = "REPLACE WITH SECRET KEY!";
+        string key = (string)settingsReader.GetValue("SecurityKey", typeof(String));
         // hack due replace of '+' inside sync js
         key = key.Replace(' ', '+');
  

@@ -17,7 +17,7 @@ namespace PxUploader
             if (authenticationToken != null)
             {
                 FormsAuthenticationTicket ticket = FormsAuthentication.Decrypt(authenticationToken);
-                if (ticket != null)
+                if (ticket != null && !ticket.Expired)
                 {
                     FormsIdentity identity = new FormsIdentity(ticket);
                     string[] roles = System.Web.Security.Roles.GetRolesForUser(identity.Name);

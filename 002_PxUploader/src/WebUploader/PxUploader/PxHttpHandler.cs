@@ -19,6 +19,9 @@ namespace PxUploader
                     HttpPostedFile postedFile = context.Request.Files["Filedata"];
                     int id = Int32.Parse(context.Request["id"]);
                     string regFileName = Convert.ToString(id) + Path.GetFileName(postedFile.FileName);
+                    // Only the file types that PxUploader allows by default
+                    if (!PxUploader.IsAllowedFileExt(regFileName, PxUploader.cNullStateFileExt))
+                        throw new ArgumentException("File type not allowed.");
                     // Build the path to save the file in   
                     string saveFilePath = HttpContext.Current.Server.MapPath("~")
                                            + Path.DirectorySeparatorChar + UploadDir + Path.DirectorySeparatorChar + regFileName;
@@ -34,7 +37,7 @@ namespace PxUploader
                 else if (context.Request.QueryString["EventType"] == "AllComplete")
                 {
                     // Get file name
-                    string FileName = context.Request.QueryString["FileName"];
+                    string FileName = Path.GetFileName(context.Request.QueryString["FileName"]);
                     string FileSize = context.Request.QueryString["FileSize"];
                     // Build the path to save the file in   
                     string saveFilePath = HttpContext.Current.Server.MapPath("~")

@@ -27,7 +27,7 @@ namespace PxUploader
         private const string constUploadScript = "Hook_To_PxUploader_HttpHandler";
         private const string cNullStateButtonText = "Choose Files";
         private const string cNullStateFileDescription = "Image Files";
-        private const string cNullStateFileExt = "*.jpg;*.png;*.gif;*.bmp;*.jpeg;*.zip;*.rar";
+        internal const string cNullStateFileExt = "*.jpg;*.png;*.gif;*.bmp;*.jpeg;*.zip;*.rar";
         private const int cNullStateSizeLimit = 2097151000;
         private const string cNullStateUploadDir = "uploads";
         private const int cNullStateIdUploadFile = 1;
@@ -62,6 +62,19 @@ namespace PxUploader
                 return false;
             }
 
+        }
+
+        /// <summary>
+        /// Check the file's extension against a list such as "*.jpg;*.png" ("*.*" allows all)
+        /// </summary>
+        internal static bool IsAllowedFileExt(string FileName, string FileExt)
+        {
+            foreach (string ext in FileExt.Split(';'))
+            {
+                if (ext.Trim() == "*.*" || string.Equals(ext.Trim(), "*" + Path.GetExtension(FileName), StringComparison.OrdinalIgnoreCase))
+                    return true;
+            }
+            return false;
         }
 
         /// <summary>
@@ -120,7 +133,7 @@ namespace PxUploader
             string tempPath = this.Page.ClientScript.GetWebResourceUrl(this.GetType(), "PxUploader.uploadobj.cancel.png").ToString();
             string fileName = this.Page.AppRelativeVirtualPath;
             if (fileName.IndexOf("~/") != -1)
-                fileName = fileName.Substring(2);
+                fileName = fileName.Substring(fileName.LastIndexOf('/') + 1);
 
             var strJS = new StringBuilder();
 
@@ -647,6 +660,9 @@ namespace PxUploader
                     HttpPostedFile postedFile = context.Request.Files["Filedata"];
                     int id = Int32.Parse(context.Request["id"]);
                     string regFileName = Convert.ToString(id) + Path.GetFileName(postedFile.FileName);
+                    // Only the file types of FileExt, as the browser-side filter
+                    if (!IsAllowedFileExt(regFileName, FileExt))
+                        throw new ArgumentException("File type not allowed.");
                     // Build the path to save the file in   
                     string saveFilePath = HttpContext.Current.Server.MapPath("~")
                                            + Path.DirectorySeparatorChar + UploadDir + Path.DirectorySeparatorChar + regFileName;
@@ -663,7 +679,7 @@ namespace PxUploader
                 else if (context.Request.QueryString["EventType"] == "AllComplete")
                 {
                     // Get file name
-                    string FileName = context.Request.QueryString["FileName"];
+                    string FileName = Path.GetFileName(context.Request.QueryString["FileName"]);
                     string FileSize = context.Request.QueryString["FileSize"];
                     // Build the path to save the file in   
                     string saveFilePath = HttpContext.Current.Server.MapPath("~")
