@@ -69,9 +69,11 @@ namespace PxUploader
         /// </summary>
         internal static bool IsAllowedFileExt(string FileName, string FileExt)
         {
+            string fileExt = "*" + Path.GetExtension(FileName);
             foreach (string ext in FileExt.Split(';'))
             {
-                if (ext.Trim() == "*.*" || string.Equals(ext.Trim(), "*" + Path.GetExtension(FileName), StringComparison.OrdinalIgnoreCase))
+                string pattern = ext.Trim();
+                if (pattern == "*.*" || string.Equals(pattern, fileExt, StringComparison.OrdinalIgnoreCase))
                     return true;
             }
             return false;
