@@ -37,7 +37,7 @@ namespace Component {
 
         #region Local Variabel
 
-        private object myConnection,myTranslateCommand,myReader,oraParam;
+        private object myConnection,myCommand,myReader,oraParam;
         private object myTrans = null;
 
         ///Local variabel property
@@ -75,16 +75,16 @@ namespace Component {
 
                 if (!bStartTransaction)
                 {
-                    if (myTranslateCommand == null)
-                        myTranslateCommand = new OracleCommand(SQLText, (OracleConnection)myConnection);
+                    if (myCommand == null)
+                        myCommand = new OracleCommand(SQLText, (OracleConnection)myConnection);
                 }
                 else
                 {
-                    if (myTranslateCommand == null)
-                        myTranslateCommand = new OracleCommand(SQLText, (OracleConnection)myConnection, (OracleTransaction)myTrans);
+                    if (myCommand == null)
+                        myCommand = new OracleCommand(SQLText, (OracleConnection)myConnection, (OracleTransaction)myTrans);
                 }
                 if (_TimeOut != 0)
-                    (myTranslateCommand as OracleCommand).CommandTimeout = _TimeOut;
+                    (myCommand as OracleCommand).CommandTimeout = _TimeOut;
             }
         }
 
@@ -94,7 +94,7 @@ namespace Component {
             if (IdServerName == 0)
             {
                 if (myReader == null)
-                    myReader = (myTranslateCommand as OracleCommand).ExecuteReader();
+                    myReader = (myCommand as OracleCommand).ExecuteReader();
                 return (myReader as OracleDataReader).GetOrdinal(FieldName);
             }
             else
@@ -107,7 +107,7 @@ namespace Component {
             if (IdServerName == 0)
             {
                 if (myReader == null)
-                    myReader = (myTranslateCommand as OracleCommand).ExecuteReader();
+                    myReader = (myCommand as OracleCommand).ExecuteReader();
                 if (myReader is OracleDataReader)
                     return (myReader as OracleDataReader).HasRows;
                 else
@@ -125,7 +125,7 @@ namespace Component {
                 if (IdServerName == 0)
                 {
                     if (myReader == null)
-                        myReader = (myTranslateCommand as OracleCommand).ExecuteReader();
+                        myReader = (myCommand as OracleCommand).ExecuteReader();
                     return (myReader as OracleDataReader).FieldCount;
                 }
                 else
@@ -236,7 +236,7 @@ namespace Component {
                 return Convert.ToDouble((myReader as OracleDataReader)[FieldName]);
             }
             else
-                return (double)0;
+                return 0;
         }
 
         /// Ambil value datetime field sekarang pada posisi field name
@@ -256,7 +256,7 @@ namespace Component {
             if (IdServerName == 0)
             {
                 if (myReader == null)
-                    myReader = (myTranslateCommand as OracleCommand).ExecuteReader();
+                    myReader = (myCommand as OracleCommand).ExecuteReader();
                 return (myReader as OracleDataReader).Read();
             }
             else
@@ -288,15 +288,15 @@ namespace Component {
 
             if (!bStartTransaction)
             {
-                if (myTranslateCommand == null)
-                    myTranslateCommand = new OracleCommand(SQLText, myConnection as OracleConnection);
+                if (myCommand == null)
+                    myCommand = new OracleCommand(SQLText, myConnection as OracleConnection);
             }
             else
             {
-                if (myTranslateCommand == null)
-                    myTranslateCommand = new OracleCommand(SQLText, myConnection as OracleConnection, myTrans as OracleTransaction);
+                if (myCommand == null)
+                    myCommand = new OracleCommand(SQLText, myConnection as OracleConnection, myTrans as OracleTransaction);
             }
-            (myTranslateCommand as OracleCommand).Parameters.Add(oraParam);
+            (myCommand as OracleCommand).Parameters.Add(oraParam);
 
             if (dbType == OracleType.DateTime)
             {
@@ -421,15 +421,15 @@ namespace Component {
 
             if (!bStartTransaction)
             {
-                if (myTranslateCommand == null)
-                    myTranslateCommand = new OracleCommand(SQLText, myConnection as OracleConnection);
+                if (myCommand == null)
+                    myCommand = new OracleCommand(SQLText, myConnection as OracleConnection);
             }
             else
             {
-                if (myTranslateCommand == null)
-                    myTranslateCommand = new OracleCommand(SQLText, myConnection as OracleConnection, myTrans as OracleTransaction);
+                if (myCommand == null)
+                    myCommand = new OracleCommand(SQLText, myConnection as OracleConnection, myTrans as OracleTransaction);
             }
-            (myTranslateCommand as OracleCommand).Parameters.Add(oraParam);
+            (myCommand as OracleCommand).Parameters.Add(oraParam);
 
             if (dbType == OracleType.DateTime)
             {
@@ -556,7 +556,7 @@ namespace Component {
         {
             if (IdServerName == 0)
             {
-                (myTranslateCommand as OracleCommand).Parameters.Clear();
+                (myCommand as OracleCommand).Parameters.Clear();
             }
         }
 
@@ -565,7 +565,7 @@ namespace Component {
         {
             if (IdServerName == 0)
             {
-                return (myTranslateCommand as OracleCommand).Parameters.Count;
+                return (myCommand as OracleCommand).Parameters.Count;
             }
             else
                 return -1;
@@ -637,7 +637,7 @@ namespace Component {
             {
                 _IdServerName = value;
                 Array ValF = Enum.GetValues(typeof(eServerNameFull));
-                _ServerName = (ValF).GetValue(Convert.ToInt32(value)).ToString();
+                _ServerName = ValF.GetValue(value).ToString();
             }
         }
 
@@ -790,7 +790,7 @@ namespace Component {
             {
                 for (int j = 0; j < aCol.Count; j++)
                 {
-                    if (cListStructTbl.Item[i2].FieldName.ToString() == aCol[j].ToString())
+                    if (cListStructTbl.Item[i2].FieldName == aCol[j].ToString())
                     {
                         cListStructTbl.Item[i2].PrimaryKey = "PK";
                         break;
@@ -905,7 +905,7 @@ namespace Component {
             Open();
             if (IdServerName == 0)
             {
-                i = (myTranslateCommand as OracleCommand).ExecuteNonQuery();
+                i = (myCommand as OracleCommand).ExecuteNonQuery();
                 if (!bStartTransaction)
                     (myConnection as OracleConnection).Close();
             }
@@ -920,7 +920,7 @@ namespace Component {
             Open();
             if (IdServerName == 0)
             {
-                o = (myTranslateCommand as OracleCommand).ExecuteScalar();
+                o = (myCommand as OracleCommand).ExecuteScalar();
                 if (!bStartTransaction)
                     (myConnection as OracleConnection).Close();
             }
@@ -947,7 +947,7 @@ namespace Component {
             try
             {
             if (myReader == null)
-                myReader = (myTranslateCommand as OracleCommand).ExecuteReader();
+                myReader = (myCommand as OracleCommand).ExecuteReader();
             DataTable drSchema = (myReader as OracleDataReader).GetSchemaTable();
             StructTblFromDataReader cStructTblFromDataReader;
             for (int i = 0; i < drSchema.Rows.Count; i++)
@@ -1041,7 +1041,7 @@ namespace Component {
                 }
             }
 }
-catch (Exception ex)
+catch
 {
     aListStructTblFromDataReader = null;
 }
