@@ -61,7 +61,7 @@ namespace PxUploader
                 // Flush the response to make sure the text gets to the client
                 context.Response.Flush();
             }
-            catch (Exception exp)
+            catch
             {
                 context.Response.Write("0");
                 // Flush the response to make sure the text gets to the client

@@ -120,7 +120,7 @@ namespace PxUploader
         {
             var strCss = new StringBuilder();
             strCss.Append("\r\n<link href='");
-            string linkloaderCss = this.Page.ClientScript.GetWebResourceUrl(this.GetType(), PathResource).ToString();
+            string linkloaderCss = this.Page.ClientScript.GetWebResourceUrl(this.GetType(), PathResource);
             strCss.Append(linkloaderCss);
             strCss.Append("' rel='stylesheet' type='text/css' />\r\n");
             return strCss.ToString();
@@ -132,7 +132,7 @@ namespace PxUploader
         /// <returns></returns>
         private string GetFinalJSScriptUploader()
         {
-            string tempPath = this.Page.ClientScript.GetWebResourceUrl(this.GetType(), "PxUploader.uploadobj.cancel.png").ToString();
+            string cancelImgUrl = this.Page.ClientScript.GetWebResourceUrl(this.GetType(), "PxUploader.uploadobj.cancel.png");
             string fileName = this.Page.AppRelativeVirtualPath;
             if (fileName.IndexOf("~/") != -1)
                 fileName = fileName.Substring(fileName.LastIndexOf('/') + 1);
@@ -147,7 +147,7 @@ namespace PxUploader
             /* The next statement is a code fragment that is used by PxUploader to re-activate 
             the form onAllComplete that allow us to insert data stored on back in client-side dinamically
             without refresh page */
-            var LoadDataInClientCode = "'" + fileName + "?Hook_To_PxUploader_HttpHandler=" + this.ID + "',\r\n";
+            var LoadDataInClientCode = "'" + fileName + "?" + constUploadScript + "=" + this.ID + "',\r\n";
 
             // If is not refreshing all the Page
             var strRegisterJs2 =
@@ -174,7 +174,7 @@ namespace PxUploader
 
             bool ctrlInUpd = IsControlInUpdatePanel();
 
-            var temppath = this.Page.ClientScript.GetWebResourceUrl(this.GetType(), "PxUploader.uploadobj.uploadify.swf").ToString();
+            var uploaderSwfUrl = this.Page.ClientScript.GetWebResourceUrl(this.GetType(), "PxUploader.uploadobj.uploadify.swf");
 
             strJS.Append(
                 " <script type='text/javascript'>" + "\r\n" +
@@ -196,10 +196,10 @@ namespace PxUploader
             }
 
             strJS.Append(
-                         "\r\n'uploader': '" + temppath + "',\r\n"+
-                         "'script': '" + fileName + "?Hook_To_PxUploader_HttpHandler=" + this.ID + "',\r\n" +
+                         "\r\n'uploader': '" + uploaderSwfUrl + "',\r\n"+
+                         "'script': '" + fileName + "?" + constUploadScript + "=" + this.ID + "',\r\n" +
                           "'scriptData': { 'id': id}," +
-                         "\r\n'cancelImg': '" + tempPath + "',\r\n");            
+                         "\r\n'cancelImg': '" + cancelImgUrl + "',\r\n");            
 
             if (!string.IsNullOrEmpty(ButtonImageUrl))
             {
@@ -325,7 +325,7 @@ namespace PxUploader
             var strJS = new StringBuilder();
 
             strJS.Append("\r\n<script type='text/javascript' src='");
-            string linkloaderJS = this.Page.ClientScript.GetWebResourceUrl(this.GetType(), PathResource).ToString();
+            string linkloaderJS = this.Page.ClientScript.GetWebResourceUrl(this.GetType(), PathResource);
             strJS.Append(linkloaderJS);
             strJS.Append("'>\r\n</script>\r\n");
 
@@ -708,7 +708,7 @@ namespace PxUploader
                 // Flush the response to make sure the text gets to the client
                 context.Response.Flush();
             }
-            catch (Exception exp)
+            catch
             {
                 context.Response.Write("0");
                 // Flush the response to make sure the text gets to the client
